@@ -1,0 +1,190 @@
+namespace SwiftEncryption.Encryption
+{
+
+    using SwiftEncryption.Converters;
+
+    using SwiftEncryption.Enums;
+
+    using SwiftEncryption.Hardware;
+
+    using SwiftEncryption.Models;
+
+    using System;
+
+    using System.IO;
+
+    using System.Security.Cryptography;
+
+
+    public class EncryptionHelper
+    {
+
+        // -----------------------------
+        // ENCRYPT (TEXT → BASE64)
+        // -----------------------------
+        public static EncryptionResponce Encrypt(string plainText)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            try
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = key;
+                    aes.IV = iv;
+
+                    ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
+
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
+                        using (StreamWriter sw = new StreamWriter(cs))
+                        {
+                            sw.Write(plainText);
+                        }
+
+                        return new EncryptionResponce
+                        {
+                            Data = Convert.ToBase64String(ms.ToArray()),
+                            StatusCode = EncryptionStatus.Seccess
+                        };
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                return new EncryptionResponce
+                {
+                    Data = ex.Message,
+                    StatusCode = EncryptionStatus.Error
+                };
+            }
+        }
+
+        // -----------------------------
+        // DECRYPT (BASE64 → TEXT)
+        // -----------------------------
+        public static EncryptionResponce Decrypt(string cipherText)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            try
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = key;
+                    aes.IV = iv;
+
+                    ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
+
+                    using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(cipherText)))
+                    using (CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read))
+                    using (StreamReader sr = new StreamReader(cs))
+                    {
+                        return new EncryptionResponce
+                        {
+                            Data = sr.ReadToEnd(),
+                            StatusCode = EncryptionStatus.Seccess
+                        };
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                return new EncryptionResponce
+                {
+                    Data = ex.Message,
+                    StatusCode = EncryptionStatus.Error
+                };
+            }
+        }
+
+        // -----------------------------
+        // ENCRYPT TO FILE
+        // -----------------------------
+        public static EncryptionResponce EncryptToFile(string plainText, string filePath)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            try
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = key;
+                    aes.IV = iv;
+
+                    ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
+
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+                        using (CryptoStream cs = new CryptoStream(fileStream, encryptor, CryptoStreamMode.Write))
+                        using (StreamWriter sw = new StreamWriter(cs))
+                        {
+                            sw.Write(plainText);
+                        }
+
+                        // Hide file immediately after writing
+                        File.SetAttributes(filePath, FileAttributes.Hidden);
+
+                        return new EncryptionResponce
+                        {
+                            Data = "Success saved data",
+                            StatusCode = EncryptionStatus.Seccess
+                        };
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                return new EncryptionResponce
+                {
+                    Data = ex.Message,
+                    StatusCode = EncryptionStatus.Error
+                };
+            }
+        }
+
+        // -----------------------------
+        // DECRYPT FROM FILE
+        // -----------------------------
+        public static EncryptionResponce DecryptFromFile(string filePath)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            try
+            {
+                using (Aes aes = Aes.Create())
+                {
+                    aes.Key = key;
+                    aes.IV = iv;
+
+                    ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
+
+                    using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                    using (CryptoStream cs = new CryptoStream(fileStream, decryptor, CryptoStreamMode.Read))
+                    using (StreamReader sr = new StreamReader(cs))
+                    {
+                        return new EncryptionResponce
+                        {
+                            Data = sr.ReadToEnd(),
+                            StatusCode = EncryptionStatus.Seccess
+                        };
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                return new EncryptionResponce
+                {
+                    Data = ex.Message,
+                    StatusCode = EncryptionStatus.Error
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SwiftEncryption.Enums
+{
+    public enum ValidationStepType
+    {
+        CheckValidService,
+        CheckValidApp
+    }
+}
