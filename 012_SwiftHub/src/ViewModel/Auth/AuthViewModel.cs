@@ -5,7 +5,6 @@ using SwiftHub.Models.User;
 using WeldeTor.Utils;
 using SwiftHub.Commands.Auth;
 using SwiftHub.Commands.Base;
-using SwiftHub.Global.Strings;
 
 namespace SwiftHub.ViewModel.Auth;
 

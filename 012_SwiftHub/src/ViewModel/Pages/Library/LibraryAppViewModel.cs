@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
-using Swiftly.Api.Core.Application;
 using SwiftHub.AppDefault;
 using SwiftHub.ViewModel.Pages.Shop;
 using SwiftHub.ViewModel.Pages.Shop.ItemDetails;

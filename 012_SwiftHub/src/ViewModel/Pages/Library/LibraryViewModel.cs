@@ -1,10 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using SwiftHub.Models.API;
-using SwiftHub.Models.Shop.Home;
 using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
-using Swiftly.Api.Contracts.Applications.Models.Categories;
 using SwiftHub.AppDefault;
 
 

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Swiftly.Api.Contracts.Applications.Models;
 using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
-using SwiftHub.Extensions;
 using SwiftHub.Models.Shop.ItemDetails;
 using SwiftHub.ViewModel.Pages.Shop.ItemDetails;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Swiftly.Api.Contracts.Applications.Models;
 using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
 using SwiftHub.AppDefault;
-using SwiftHub.Extensions;
 using SwiftHub.ViewModel.Pages.Shop.ItemDetails;
 using SwiftlyApi.Models;
 

@@ -1,5 +1,4 @@
 using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
-using SwiftlyApi.Enums;
 using SwiftlyApi.Exceptions;
 using SwiftlyApi.Interfaces;
 using SwiftlyApi.Models;
