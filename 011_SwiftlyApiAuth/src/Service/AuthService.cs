@@ -35,8 +35,9 @@ namespace Swiftly.Api.Auth.Service
                 // Null appEndpoint means the configured base; "/login" is appended either way, so
                 // pass a base without it.
                 var response = await _apiClient.PostAsync<ApiResponseDto<UserAuthDto>>(appEndpoint==null? appInfo.Endpoint + "/login" : appEndpoint + "/login", loginData, cancellationToken);
-                // Runs only after the post returns, so a failed call sets no new token.
-                _apiClient.SetAuthentication(response.Data.Token);
+                // Runs only after the post returns with a token, so a failed call (an error body
+                // with no data) sets no new token and hands the server's message back.
+                if (response.Data != null) _apiClient.SetAuthentication(response.Data.Token);
                 return response;
             }
             catch (Exception)
@@ -57,7 +58,7 @@ namespace Swiftly.Api.Auth.Service
                 // Fixed route, unlike login: neither appInfo.Endpoint nor an appEndpoint is
                 // prefixed.
                 var response = await _apiClient.PostAsync<ApiResponseDto<UserAuthDto>>("/auth/refresh", refreshData, cancellationToken);
-                _apiClient.SetAuthentication(response.Data.Token);
+                if (response.Data != null) _apiClient.SetAuthentication(response.Data.Token);
                 return response;
             }
             catch (Exception)

@@ -50,11 +50,11 @@ namespace Swiftly.Api.Applications.Service
 
             try
             {
-                // guidApp is inserted into the query string without encoding, so it must already
+                // guidApp goes into the query beside user_token without encoding, so it must already
                 // be URL-safe.
-                return await _apiClient.GetAsync<ApiResponseDto<ApplicationDetailedResponse<string>>>($"{(appEndpoint == null ? appInfo.Endpoint : appEndpoint)}/applicationDetailed?guid={guidApp}", new Dictionary<string, object>
+                return await _apiClient.GetAsync<ApiResponseDto<ApplicationDetailedResponse<string>>>($"{(appEndpoint == null ? appInfo.Endpoint : appEndpoint)}/applicationDetailed", new Dictionary<string, object>
                 {
-
+                    { "guid", guidApp }
                 }, cancellationToken);
 
             }
