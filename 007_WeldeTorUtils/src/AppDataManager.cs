@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using SwiftlyEncrypt.Utils;
+using SwiftEncryption.Encryption;
 using System;
 using System.IO;
 using System.Runtime.Serialization;

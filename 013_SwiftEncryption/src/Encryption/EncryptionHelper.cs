@@ -186,5 +186,35 @@ namespace SwiftEncryption.Encryption
                 };
             }
         }
+
+        // -----------------------------
+        // ENCRYPT (BYTES → BYTES)
+        // -----------------------------
+        public static byte[] EncryptData(byte[] data)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            using (Aes aes = Aes.Create())
+            using (ICryptoTransform encryptor = aes.CreateEncryptor(key, iv))
+            {
+                return encryptor.TransformFinalBlock(data, 0, data.Length);
+            }
+        }
+
+        // -----------------------------
+        // DECRYPT (BYTES → BYTES); throws CryptographicException on data that is not its cipher
+        // -----------------------------
+        public static byte[] DecryptData(byte[] data)
+        {
+            byte[] key = SerialNums.GetMotherboardSerial().ConvertTo16ByteKey();
+            byte[] iv = SerialNums.GetProcessorId().ConvertTo16ByteKey();
+
+            using (Aes aes = Aes.Create())
+            using (ICryptoTransform decryptor = aes.CreateDecryptor(key, iv))
+            {
+                return decryptor.TransformFinalBlock(data, 0, data.Length);
+            }
+        }
     }
 }
