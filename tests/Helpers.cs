@@ -75,3 +75,13 @@ public sealed class RecordingListener : IDisposable
 
     public void Dispose() => _listener.Close();
 }
+
+public static class TaskTimeout
+{
+    public static async Task<T> TimeoutAfter<T>(this Task<T> task, int milliseconds = 5000)
+    {
+        if (await Task.WhenAny(task, Task.Delay(milliseconds)) != task)
+            throw new TimeoutException();
+        return await task;
+    }
+}
