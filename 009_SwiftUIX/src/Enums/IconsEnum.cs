@@ -14,6 +14,10 @@ namespace SwiftUIX.Enums
 		Person,
 		Sell,
 		Settings,
-		Shopping_cart
+		Shopping_cart,
+		HomeActive,
+		Store,
+		Library,
+		Profile
 	}
 }

@@ -25,6 +25,31 @@ namespace SwiftUIX.ViewModel.Menu.Item
 	{
 		#region PROPERTIES
 		public IEnumerable Items { get; set; } = new ItemMenuViewModel[] { };
+
+		/// <summary>
+		/// The header text, kept in DataView.HeaderItemMenu.
+		/// </summary>
+		public string Title
+		{
+			get { return DataView.HeaderItemMenu; }
+			set { DataView.HeaderItemMenu = value; }
+		}
+
+		/// <summary>
+		/// The selected flag, kept in DataView.IsSelectItemMenu.
+		/// </summary>
+		public bool IsSelected
+		{
+			get { return DataView.IsSelectItemMenu; }
+			set { DataView.IsSelectItemMenu = value; }
+		}
+
+		public string IconPath { get; set; }
+
+		/// <summary>
+		/// The page shown while this entry is selected.
+		/// </summary>
+		public UserControl Page { get; set; }
 		#endregion
 
 		public ItemMenuViewModel()
