@@ -53,7 +53,7 @@ public class KeyLinkIpcConnectionTests : IClassFixture<KeyLinkHostFixture>
     /// <summary>
     /// A host that answers handshakes with the given verdict and never answers a request.
     /// </summary>
-    private static string SilentHost(bool accept, int connections)
+    private static string SilentHost(bool accept, int connections, TaskCompletionSource<bool> requestSeen = null)
     {
         var name = "KeyLink.Silent-" + Guid.NewGuid().ToString("N");
         Task.Run(async () =>
@@ -64,7 +64,7 @@ public class KeyLinkIpcConnectionTests : IClassFixture<KeyLinkHostFixture>
                 await pipe.WaitForConnectionAsync();
                 var hello = await KeyLinkIpcMessageCodec.ReadRequestAsync(pipe, CancellationToken.None);
                 await KeyLinkIpcMessageCodec.WriteResponseAsync(pipe, new KeyLinkIpcResponse { RequestId = hello.RequestId, Succeeded = accept, ErrorCode = "denied" }, CancellationToken.None);
-                _ = Task.Run(async () => { try { while (await KeyLinkIpcMessageCodec.ReadMessageAsync(pipe, CancellationToken.None) != null) { } } catch { } });
+                _ = Task.Run(async () => { try { while (await KeyLinkIpcMessageCodec.ReadMessageAsync(pipe, CancellationToken.None) != null) requestSeen?.TrySetResult(true); } catch { } });
             }
         });
         return name;
@@ -76,7 +76,7 @@ public class KeyLinkIpcConnectionTests : IClassFixture<KeyLinkHostFixture>
         using (var connection = new KeyLinkIpcConnection(_host.PipeName))
         using (var other = new KeyLinkManagerClient(_host.PipeName))
         {
-            var received = new TaskCompletionSource<KeyLinkIpcEvent>();
+            var received = new TaskCompletionSource<KeyLinkIpcEvent>(TaskCreationOptions.RunContinuationsAsynchronously);
             connection.EventReceived += e => received.TrySetResult(e);
             await connection.ConnectAsync("tests", CancellationToken.None);
             Assert.True(connection.IsConnected);
@@ -96,10 +96,13 @@ public class KeyLinkIpcConnectionTests : IClassFixture<KeyLinkHostFixture>
     [Fact]
     public async Task DisconnectFailsPendingRequestsAndAllowsANewConnect()
     {
-        using (var connection = new KeyLinkIpcConnection(SilentHost(true, 2)))
+        var requestSeen = new TaskCompletionSource<bool>();
+        using (var connection = new KeyLinkIpcConnection(SilentHost(true, 2, requestSeen)))
         {
             await connection.ConnectAsync("tests", CancellationToken.None);
             var pending = connection.SendRequestAsync(new KeyLinkIpcRequest { Command = KeyLinkIpcCommands.Ping }, CancellationToken.None);
+            await requestSeen.Task.TimeoutAfter();
+            await Task.Delay(200); // the frame has arrived; let the sender's flush finish too
             await connection.DisconnectAsync();
 
             await Assert.ThrowsAsync<IOException>(() => pending);
@@ -185,7 +188,7 @@ public class KeyLinkManagerClientTests : IClassFixture<KeyLinkHostFixture>, IDis
     [Fact]
     public async Task RaisesBindingsChangedWhenAnotherClientChangesABinding()
     {
-        var changed = new TaskCompletionSource<HotkeyBindingsChangedEventArgs>();
+        var changed = new TaskCompletionSource<HotkeyBindingsChangedEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
         _client.BindingsChanged += (s, e) => changed.TrySetResult(e);
         using (var other = new KeyLinkManagerClient(_host.PipeName))
         {
