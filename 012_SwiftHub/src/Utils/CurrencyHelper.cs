@@ -1,5 +1,7 @@
 using SwiftHub.AppDefault;
+using Newtonsoft.Json;
 using SwiftHub.Enums;
+using SwiftHub.Models;
 
 namespace SwiftHub.Utils;
 
@@ -25,6 +27,8 @@ public static class CurrencyHelper
             if (currencyRates == null)
             {
                 using var client = new HttpClient();
+                var json = client.GetStringAsync(AppDefault.AppDefault.CurrencyRatesUrl).GetAwaiter().GetResult();
+                currencyRates = AppDefault.AppDefault.CurrencyExchangeRate = JsonConvert.DeserializeObject<CurrencyExchangeRate>(json);
             }
 
             // The enum name must match a property on ConversionRates, and that property's value

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using KeyLink.Abstractions.Contracts;
+using KeyLink.Abstractions.Enums;
 using KeyLink.Abstractions.Models;
 
 namespace SwiftHub.ViewModel.Main.Pages;

@@ -1,0 +1,9 @@
+namespace SwiftHub.Enums;
+
+public enum EStatus
+{
+    None,
+    Success,
+    Error,
+    Warning
+}
