@@ -18,6 +18,17 @@ public class ProcessHelperTests : IDisposable
     public void Dispose() => Directory.Delete(_folder, true);
 
     /// <summary>
+    /// The validator serves one connection on a fixed pipe name and then exits; the next one may
+    /// only start once it has gone, or its client could reach the old one.
+    /// </summary>
+    public static async Task<JObject> Answer(ValidatorController controller)
+    {
+        var answer = JObject.Parse(await controller.GetValidationResult());
+        Assert.True(controller.GetValidatorProcess().WaitForExit(5000));
+        return answer;
+    }
+
+    /// <summary>
     /// An executable script standing for an installed app; running it leaves a marker file.
     /// </summary>
     public static string FakeApp(string folder)
@@ -35,7 +46,7 @@ public class ProcessHelperTests : IDisposable
         var controller = new ValidatorController(ValidatorPath);
         controller.RunApp(app, "1.2.0", "com.\"quoted\"\\path\\", "  ", isOpenApp: false);
 
-        var answer = JObject.Parse(await controller.GetValidationResult());
+        var answer = await Answer(controller);
 
         Assert.True((bool)answer["Passed"]);
         Assert.Equal(app, (string)answer["AppPath"]);
@@ -51,12 +62,12 @@ public class ProcessHelperTests : IDisposable
         var app = FakeApp(_folder);
         var controller = new ValidatorController(ValidatorPath);
         controller.RunApp(app, isOpenApp: true);
-        Assert.True((bool)JObject.Parse(await controller.GetValidationResult())["Started"]);
+        Assert.True((bool)(await Answer(controller))["Started"]);
         for (int i = 0; i < 50 && !File.Exists(Path.Combine(_folder, "started")); i++) Thread.Sleep(100);
         Assert.True(File.Exists(Path.Combine(_folder, "started")));
 
         controller.RunApp(Path.Combine(_folder, "missing.exe"), isOpenApp: true);
-        Assert.False((bool)JObject.Parse(await controller.GetValidationResult())["Passed"]);
+        Assert.False((bool)(await Answer(controller))["Passed"]);
     }
 
     [Fact]

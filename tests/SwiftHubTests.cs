@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using KeyLink.Abstractions.Enums;
 using KeyLink.Abstractions.Models;
@@ -111,6 +112,7 @@ public class SwiftHubTests : IClassFixture<ApiServerFixture>, IDisposable
         File.WriteAllText(exe, "");
 
         var answer = JObject.Parse(await new OpenApplicationCommand().OpenAsync(new LibraryAppViewModel { AppItem = app }));
+        Thread.Sleep(500); // let the validator exit before another test starts one on its pipe
 
         Assert.True((bool)answer["Passed"]);
         Assert.Equal(exe, (string)answer["AppPath"]);
