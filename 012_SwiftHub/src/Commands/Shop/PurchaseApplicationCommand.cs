@@ -21,23 +21,23 @@ public class PurchaseApplicationCommand : BaseCommand
 
     public async Task<bool> PurchaseAsync(ShopItemViewModel item)
     {
+        string message;
         try
         {
             var response = await AppDefault.AppDefault.PurchaseService.PurchaseApplication(item.AppItem.Guid);
-            if (response?.Data == null)
+            if (response?.Data != null)
             {
-                Status.State = EStatus.Error;
-                Status.Message = response?.Message ?? "Не удалось получить приложение";
-                return false;
+                AppDefault.AppDefault.OnAddNewApplication(response.Data);
+                return true;
             }
-            AppDefault.AppDefault.OnAddNewApplication(response.Data);
-            return true;
+            message = response?.Message ?? "Не удалось получить приложение";
         }
         catch (Exception ex)
         {
-            Status.State = EStatus.Error;
-            Status.Message = ex.Message;
-            return false;
+            message = ex.Message;
         }
+        Status.State = EStatus.Error;
+        Status.Message = message;
+        return false;
     }
 }
