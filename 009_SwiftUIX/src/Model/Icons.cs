@@ -11,14 +11,12 @@ namespace SwiftUIX.Model
 		{
 			switch (icon)
 			{
-				case IconsEnum.Home:
 				case IconsEnum.HomeActive: return "/Resources/Icons/home_32dp.png";
 				case IconsEnum.Store:
 				case IconsEnum.Shopping_cart: return "/Resources/Icons/store_32dp.png";
 				case IconsEnum.Library:
 				case IconsEnum.Book: return "/Resources/Icons/newsstand_32dp.png";
-				case IconsEnum.Profile:
-				case IconsEnum.Person: return "/Resources/Icons/person_32dp.png";
+				case IconsEnum.Profile: return "/Resources/Icons/person_32dp.png";
 				case IconsEnum.None: return null;
 				default: return $"/Resources/Icons/{icon.ToString().ToLowerInvariant()}_32dp.png";
 			}

@@ -15,7 +15,6 @@ namespace SwiftHub.AppDefault;
 /// </summary>
 public static class AppDefault
 {
-    public static AppInfo AppInfo { get; private set; }
     public static HttpApiClient ApiClient { get; private set; }
     public static AuthService AuthService { get; private set; }
     public static ApplicationService ApplicationService { get; private set; }
@@ -49,12 +48,12 @@ public static class AppDefault
     /// </summary>
     public static void Configure(string apiBaseUrl, string appToken, string endpoint)
     {
-        AppInfo = new AppInfo { Name = "SwiftHub", Endpoint = endpoint, AppToken = appToken };
-        ApiClient = new HttpApiClient(new HttpClient { BaseAddress = new Uri(apiBaseUrl) }, AppInfo);
-        AuthService = new AuthService(ApiClient, AppInfo);
-        ApplicationService = new ApplicationService(ApiClient, AppInfo);
-        PurchaseService = new PurchaseService(ApiClient, AppInfo);
-        DownloadService = new DownloadService(ApiClient, AppInfo);
+        var appInfo = new AppInfo { Name = "SwiftHub", Endpoint = endpoint, AppToken = appToken };
+        ApiClient = new HttpApiClient(new HttpClient { BaseAddress = new Uri(apiBaseUrl) }, appInfo);
+        AuthService = new AuthService(ApiClient, appInfo);
+        ApplicationService = new ApplicationService(ApiClient, appInfo);
+        PurchaseService = new PurchaseService(ApiClient, appInfo);
+        DownloadService = new DownloadService(ApiClient, appInfo);
     }
 
     public static void OnAddNewApplication(ApplicationDetailedResponse<string> application)
