@@ -63,11 +63,13 @@ public class ProcessHelperTests : IDisposable
         var controller = new ValidatorController(ValidatorPath);
         controller.RunApp(app, isOpenApp: true);
         Assert.True((bool)(await Answer(controller))["Started"]);
+        Assert.Equal(0, controller.GetValidatorProcess().ExitCode);
         for (int i = 0; i < 50 && !File.Exists(Path.Combine(_folder, "started")); i++) Thread.Sleep(100);
         Assert.True(File.Exists(Path.Combine(_folder, "started")));
 
         controller.RunApp(Path.Combine(_folder, "missing.exe"), isOpenApp: true);
         Assert.False((bool)(await Answer(controller))["Passed"]);
+        Assert.Equal(1, controller.GetValidatorProcess().ExitCode);
     }
 
     [Fact]

@@ -69,10 +69,12 @@ public class SwiftHubTests : IClassFixture<ApiServerFixture>, IDisposable
         Assert.False(string.IsNullOrEmpty(Defaults.ApiClient.GetUserToken()));
         Assert.Equal(ApiServerFixture.DemoEmail, remembered.AppDataManager.LoadData<UserData>().Login);
         Assert.True(remembered.AppDataManager.LoadData<UserData>().IsDontExit);
+        Assert.Equal((ApiServerFixture.DemoEmail, true, ECurrency.RUB), (Defaults.User.Login, Defaults.User.IsDontExit, Defaults.User.Currency));
 
         var forgotten = SignInForm(ApiServerFixture.DemoEmail, ApiServerFixture.DemoPassword, false);
         Assert.True(await command.SignInAsync(forgotten));
         Assert.False(forgotten.AppDataManager.DataExists());
+        Assert.False(Defaults.User.IsDontExit);
     }
 
     [Fact]
@@ -103,20 +105,28 @@ public class SwiftHubTests : IClassFixture<ApiServerFixture>, IDisposable
     }
 
     [Fact]
-    public async Task OpenStartsTheValidatorOnTheInstalledExe()
+    public async Task OpenStartsTheInstalledExeThroughTheValidatorOrSaysWhyNot()
     {
         await SignIn(ApiServerFixture.DemoEmail, ApiServerFixture.DemoPassword);
-        var app = await App("kairo-pro");
-        var exe = Path.Combine(Defaults.AppPathInstall, "KairoPro", "KairoPro.exe");
-        Directory.CreateDirectory(Path.GetDirectoryName(exe));
-        File.WriteAllText(exe, "");
+        var app = new LibraryAppViewModel { AppItem = await App("kairo-pro") };
+        var folder = Path.Combine(Defaults.AppPathInstall, "KairoPro");
+        Directory.CreateDirectory(folder);
+        var exe = ProcessHelperTests.FakeApp(folder);
+        var command = new OpenApplicationCommand();
 
-        var answer = JObject.Parse(await new OpenApplicationCommand().OpenAsync(new LibraryAppViewModel { AppItem = app }));
-        Thread.Sleep(500); // let the validator exit before another test starts one on its pipe
+        var answer = JObject.Parse(await command.OpenAsync(app));
+        Thread.Sleep(500); // let the validator exit before another one starts on its pipe
 
-        Assert.True((bool)answer["Passed"]);
         Assert.Equal(exe, (string)answer["AppPath"]);
         Assert.Equal(("kairo-pro", "2.0.0"), ((string)answer["BundleId"], (string)answer["BuildNumber"]));
+        Assert.Equal(EStatus.Success, command.Status.State);
+
+        File.Delete(exe);
+        File.WriteAllText(exe, ""); // an exe that cannot be started
+        await command.OpenAsync(app);
+        Thread.Sleep(500);
+        Assert.Equal(EStatus.Error, command.Status.State);
+        Assert.StartsWith("Не удалось запустить приложение", command.Status.Message);
     }
 
     [Fact]

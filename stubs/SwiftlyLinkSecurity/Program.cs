@@ -60,7 +60,8 @@ namespace SwiftlyLinkSecurity
                 var writer = new StreamWriter(pipe) { AutoFlush = true };
                 reader.ReadLine();
                 writer.WriteLine(reply);
-                pipe.WaitForPipeDrain();
+                // Returns once the client has closed its end, so the reply has been read.
+                reader.ReadToEnd();
             }
             return passed ? 0 : 1;
         }

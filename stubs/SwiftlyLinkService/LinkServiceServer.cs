@@ -75,7 +75,8 @@ namespace SwiftlyLinkService
                     reply = new ApiPipeResponse { ResponceCode = StatusCode.NOT_FOUND, ResponceMessage = ex.Message };
                 }
                 await writer.WriteLineAsync(JsonConvert.SerializeObject(reply));
-                pipe.WaitForPipeDrain();
+                // Returns once the client has closed its end, so the reply has been read.
+                await reader.ReadToEndAsync();
             }
         }
 

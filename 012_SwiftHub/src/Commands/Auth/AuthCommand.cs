@@ -30,7 +30,7 @@ public class AuthCommand : BaseCommand
 
     /// <summary>
     /// Signs in through AppDefault's AuthService, then saves the fields when IsDontExit is set and
-    /// forgets them when it is not.
+    /// forgets them when it is not, and keeps the signed-in user in AppDefault.User.
     /// </summary>
     public async Task<bool> SignInAsync(AuthViewModel viewModel)
     {
@@ -49,6 +49,7 @@ public class AuthCommand : BaseCommand
             viewModel.AppDataManager.SaveData(new UserData { Login = viewModel.Login, Password = viewModel.PasswordValue, IsDontExit = true });
         else
             viewModel.AppDataManager.DeleteData();
+        AppDefault.AppDefault.User = new UserData { Login = viewModel.Login, IsDontExit = viewModel.IsDontExit };
 
         Status.State = EStatus.Success;
         Status.Message = "Вход выполнен";
