@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Swift.Service.API;
@@ -41,6 +43,15 @@ public class ServiceApiTests : IDisposable
         var failed = JsonConvert.DeserializeObject<ApiPipeResponse>(await new PipeClient("no-such-pipe-" + Guid.NewGuid(), 200).SendAsync(new ApiPipeRequest()));
         Assert.Equal(StatusCode.NOT_FOUND, failed.ResponceCode);
         Assert.False(string.IsNullOrEmpty(failed.ResponceMessage));
+
+        var silentPipe = "silent-" + Guid.NewGuid().ToString("N");
+        using (var server = new NamedPipeServerStream(silentPipe, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+        {
+            var serve = Task.Run(async () => { await server.WaitForConnectionAsync(); await new StreamReader(server).ReadLineAsync(); server.Disconnect(); });
+            var silent = JsonConvert.DeserializeObject<ApiPipeResponse>(await new PipeClient(silentPipe).SendAsync(new ApiPipeRequest()));
+            await serve;
+            Assert.Equal(StatusCode.NOT_FOUND, silent.ResponceCode);
+        }
     }
 
     [Fact]

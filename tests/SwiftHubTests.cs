@@ -16,6 +16,7 @@ using SwiftHub.Commands.Auth;
 using SwiftHub.Commands.Shop;
 using SwiftHub.Enums;
 using SwiftHub.Models.User;
+using SwiftHub.Service;
 using SwiftHub.Utils;
 using SwiftHub.ViewModel.Auth;
 using SwiftHub.ViewModel.Main.Pages;
@@ -200,6 +201,14 @@ public class SwiftHubTests : IClassFixture<ApiServerFixture>, IDisposable
         {
             CultureInfo.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void ReinstallReportsAFailedInstall()
+    {
+        var status = ServiceManager.ReinstallService(Path.Combine(_folder, "missing", "Service.exe"));
+
+        Assert.Equal((false, "Service executable not found."), (status.IsSeccess, status.Message));
     }
 
     [Fact]

@@ -41,6 +41,28 @@ public class HttpApiClientTests : IDisposable
     }
 
     [Fact]
+    public async Task GetQueriesAreEncodedKeepTheTokenOffTheConsoleAndGoOutWithoutAnAppToken()
+    {
+        var console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            await _client.GetAsync<OrderResponse>("search", new Dictionary<string, object> { { "q", "a b&c=d" } });
+            _client._httpClient.DefaultRequestHeaders.Authorization = null;
+            await _client.GetAsync<OrderResponse>("search", new Dictionary<string, object>());
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.Equal("/search?q=a%20b%26c%3Dd&user_token=user-1", _listener.Requests[0].Url);
+        Assert.Null(_listener.Requests[1].Auth);
+        Assert.DoesNotContain("user-1", output.ToString());
+    }
+
+    [Fact]
     public async Task BodiesCarryTheUserTokenUnlessTheCallerGaveOne()
     {
         await _client.PostAsync<OrderResponse>("orders", new Dictionary<string, object> { { "UserId", 5 } });
@@ -60,7 +82,7 @@ public class HttpApiClientTests : IDisposable
         var content = new MultipartFormDataContent { { new StringContent("avatar"), "file" } };
         Assert.Equal(1, (await _client.PostMultipartAsync<OrderResponse>("upload", content)).Id);
 
-        Assert.Equal("DELETE", _listener.Requests[0].Method);
+        Assert.Equal(("DELETE", "{\"user_token\":\"user-1\"}"), (_listener.Requests[0].Method, _listener.Requests[0].Body));
         Assert.Contains("name=user_token", _listener.Requests[2].Body);
         Assert.Contains("user-1", _listener.Requests[2].Body);
     }
@@ -181,7 +203,8 @@ public class WebApiJobsTests : IClassFixture<ApiServerFixture>
         Assert.Equal(new FileInfo(path).Length, progress.Last().TotalBytes);
         Assert.Equal(100, progress.Last().ProgressPercentage);
         Assert.Same(app, Assert.Single(completed));
-        await Assert.ThrowsAsync<ApiException>(() => downloads.DownloadFileWithProgressAsync(null, new ApplicationResponse<string> { Guid = "kairo-pro" }, token, path));
+        var refused = await Assert.ThrowsAsync<ApiException>(() => downloads.DownloadFileWithProgressAsync(null, new ApplicationResponse<string> { Guid = "kairo-pro" }, token, path));
+        Assert.DoesNotContain(token, refused.Message);
         File.Delete(path);
     }
 

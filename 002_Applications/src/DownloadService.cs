@@ -34,9 +34,9 @@ public class DownloadService
         string savePath,
         CancellationToken cancellationToken = default)
     {
-        // A null appEndpoint falls back to _appInfo.Endpoint. The user token travels in the query
-        // string.
-        var endpoint = $"{appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}?user_token={userToken}";
+        // A null appEndpoint falls back to _appInfo.Endpoint. The user token travels URL-encoded in
+        // the query string.
+        var endpoint = $"{appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}?user_token={Uri.EscapeDataString($"{userToken}")}";
 
         // Streaming needs the HttpClient of the concrete HttpApiClient. Any other IApiClient
         // throws here, before a request and outside the try, so this error is not wrapped in
@@ -53,7 +53,7 @@ public class DownloadService
         try
         {
             // Выполняем GET-запрос и читаем заголовки сразу
-            var response = await httpClient.GetAsync(endpoint, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            using var response = await httpClient.GetAsync(endpoint, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
             response.EnsureSuccessStatusCode();
 
             // Null when the server sends no Content-Length; percent and remaining are then null on
@@ -100,8 +100,9 @@ public class DownloadService
         {
             Console.WriteLine(ex.Message);
             // Cancellation and HTTP status errors land here too, so callers see them as
-            // ApiException with the original as inner exception.
-            throw new ApiException($"Download failed: {endpoint}", ex);
+            // ApiException with the original as inner exception. Like the printed URL, the
+            // message leaves out the query string with the user token.
+            throw new ApiException($"Download failed: {appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}", ex);
         }
     }
 }

@@ -43,9 +43,10 @@ namespace Swift.Service.API
                 string requestJson = JsonConvert.SerializeObject(request);
                 await writer.WriteLineAsync(requestJson);
 
-                // This is null if the service closes the pipe without replying.
+                // This is null if the service closes the pipe without replying; the catch below
+                // then answers NOT_FOUND like any other failure.
                 string response = await reader.ReadLineAsync();
-                return response;
+                return response ?? throw new EndOfStreamException("Служба закрыла канал без ответа");
             }
             catch (Exception ex)
             {

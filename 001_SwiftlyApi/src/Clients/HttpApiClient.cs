@@ -85,18 +85,19 @@ namespace SwiftlyApi.Clients
                 // ends up as ApiException.
                 parameters = InitDefaultParameters(parameters);
 
-                // Builds the query from each pair's ToString(), e.g. page=2 with the token gives
-                // "items?page=2&user_token=<token>".
-                var s = string.Join("&", parameters.Select(p => $"{p.Key}={p.Value}").ToArray());
+                // Builds the query from each pair's ToString(), URL-encoded, e.g. page=2 with the
+                // token gives "items?page=2&user_token=<token>".
+                var s = string.Join("&", parameters.Select(p => $"{Uri.EscapeDataString(p.Key)}={Uri.EscapeDataString($"{p.Value}")}").ToArray());
                
                 var u = endpoint+"?"+ s;
 
-                Console.WriteLine("get url: "+u);
+                // Only the parameter names are printed, so the user token stays out of the console.
+                Console.WriteLine("get url: "+endpoint+"?"+string.Join("&", parameters.Keys));
 
                 Console.WriteLine("full url: "+_httpClient.BaseAddress + endpoint);
                 
 
-                Console.WriteLine("auth: "+_httpClient.DefaultRequestHeaders.Authorization.Scheme);
+                Console.WriteLine("auth: "+_httpClient.DefaultRequestHeaders.Authorization?.Scheme);
                 
 
                 var response = await _httpClient.GetAsync(u, cancellationToken);
@@ -265,10 +266,16 @@ namespace SwiftlyApi.Clients
             {
                 _logger?.LogDebug("DELETE request to: {Endpoint}", endpoint);
 
-                // Still adds user_token to the caller's dictionary, and a null dictionary throws.
+                // Adds user_token to the caller's dictionary, and a null dictionary throws. The data
+                // goes as a JSON body, as with PUT.
                 data = InitDefaultParameters(data);
 
-                var response = await _httpClient.DeleteAsync(endpoint, cancellationToken);
+                var json = JsonConvert.SerializeObject(data, _jsonSettings);
+                var request = new HttpRequestMessage(HttpMethod.Delete, endpoint)
+                {
+                    Content = new StringContent(json, Encoding.UTF8, "application/json")
+                };
+                var response = await _httpClient.SendAsync(request, cancellationToken);
                 
                 return response.IsSuccessStatusCode;
             }

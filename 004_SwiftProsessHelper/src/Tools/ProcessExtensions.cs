@@ -75,7 +75,14 @@ namespace SwiftProsessHelper.Tools
             {
                 mo.Get();
                 int parentProcessId = Convert.ToInt32(mo["ParentProcessId"]);
-                return Process.GetProcessById(parentProcessId);
+                try
+                {
+                    return Process.GetProcessById(parentProcessId);
+                }
+                catch (ArgumentException)
+                {
+                    return null; // the parent has already exited
+                }
             }
         }
 

@@ -33,8 +33,9 @@ namespace SwiftProsessHelper.Validator
                 FileName = _validatorPath,
                 Arguments = arguments.Trim()
             };
-            // Each call overwrites the stored process, so StopApp and GetValidatorProcess only see
-            // the latest one.
+            // Each call disposes and overwrites the stored process, so StopApp and
+            // GetValidatorProcess only see the latest one.
+            _validatorProcess?.Dispose();
             _validatorProcess = Process.Start(startInfo);
         }
 
@@ -72,7 +73,8 @@ namespace SwiftProsessHelper.Validator
         }
         public void StopApp()
         {
-            _validatorProcess.Kill();
+            if (_validatorProcess != null && !_validatorProcess.HasExited)
+                _validatorProcess.Kill();
         }
         /// <summary>
         /// Yields null only when pipeClient was cleared through its setter.

@@ -58,10 +58,11 @@ namespace KeyLink.Protocol.Manifest
     {
         /// <summary>
         /// IDs are 1 to 128 characters of ASCII letters, digits, dot, underscore or hyphen. For
-        /// example, "my-app.v2" passes and "my app" fails.
+        /// example, "my-app.v2" passes and "my app" fails; \z, unlike $, also refuses a final
+        /// newline.
         /// </summary>
         private static readonly Regex IdRegex =
-            new Regex("^[a-zA-Z0-9._-]{1,128}$", RegexOptions.Compiled);
+            new Regex(@"^[a-zA-Z0-9._-]{1,128}\z", RegexOptions.Compiled);
         /// <summary>
         /// Modifier names match case-sensitively, so "control" is rejected.
         /// </summary>

@@ -75,9 +75,12 @@ namespace SwiftHub.Service
             try
             {
                 // Both calls return their result instead of throwing, so a failed uninstall, e.g.
-                // when nothing is installed yet, does not stop the install.
+                // when nothing is installed yet, does not stop the install. A failed install is
+                // returned as it is.
                 UninstallService(serviceExePath);
-                InstallService(serviceExePath);
+                var installStatus = InstallService(serviceExePath);
+                if (!installStatus.IsSeccess)
+                    return installStatus;
                 return ServiceStatus.SeccessMessage("Service reinstalled successfully.");
             }
             catch (Exception ex)
@@ -92,11 +95,14 @@ namespace SwiftHub.Service
             {
                 using (var sc = new ServiceController(serviceName))
                 {
-                    // Only a Stopped or Paused service is started. Any other state, including
-                    // StartPending, is reported as already running.
+                    // Only a Stopped service is started and a Paused one continued. Any other
+                    // state, including StartPending, is reported as already running.
                     if (sc.Status == ServiceControllerStatus.Stopped || sc.Status == ServiceControllerStatus.Paused)
                     {
-                        sc.Start();
+                        if (sc.Status == ServiceControllerStatus.Paused)
+                            sc.Continue();
+                        else
+                            sc.Start();
                         // WaitForStatus throws after 10 seconds without Running; the catch below
                         // reports it.
                         sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));

@@ -9,9 +9,11 @@ namespace SwiftHub.Utils;
 /// </summary>
 public static class PasswordBoxHelper
 {
+    // A null default makes the first bound value, even an empty one, a change, so the box is
+    // subscribed to PasswordChanged from the start.
     public static readonly DependencyProperty BoundPassword =
         DependencyProperty.RegisterAttached("BoundPassword", typeof(string), typeof(PasswordBoxHelper),
-            new FrameworkPropertyMetadata(string.Empty, OnBoundPasswordChanged));
+            new FrameworkPropertyMetadata(null, OnBoundPasswordChanged));
 
     public static string GetBoundPassword(DependencyObject obj) => (string)obj.GetValue(BoundPassword);
     public static void SetBoundPassword(DependencyObject obj, string value) => obj.SetValue(BoundPassword, value);

@@ -120,6 +120,11 @@ namespace SwiftEncryption.Encryption
 
                     using (MemoryStream ms = new MemoryStream())
                     {
+                        // A file hidden by an earlier save cannot be opened with Create on Windows,
+                        // so its attributes are cleared first.
+                        if (File.Exists(filePath))
+                            File.SetAttributes(filePath, FileAttributes.Normal);
+
                         using (FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
                         using (CryptoStream cs = new CryptoStream(fileStream, encryptor, CryptoStreamMode.Write))
                         using (StreamWriter sw = new StreamWriter(cs))

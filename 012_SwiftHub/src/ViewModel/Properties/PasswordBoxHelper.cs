@@ -9,12 +9,14 @@ namespace SwiftHub.ViewModel.Properties;
 /// </summary>
 public static class PasswordBoxHelper
 {
+    // A null default makes the first bound value, even an empty one, a change, so the box is
+    // subscribed to PasswordChanged from the start.
     public static readonly DependencyProperty BoundPasswordProperty =
         DependencyProperty.RegisterAttached(
             "BoundPassword",
             typeof(string),
             typeof(PasswordBoxHelper),
-            new PropertyMetadata(string.Empty, OnBoundPasswordChanged));
+            new PropertyMetadata(null, OnBoundPasswordChanged));
 
     public static string GetBoundPassword(DependencyObject obj) =>
         (string)obj.GetValue(BoundPasswordProperty);

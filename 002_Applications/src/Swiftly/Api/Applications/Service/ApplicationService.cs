@@ -50,8 +50,7 @@ namespace Swiftly.Api.Applications.Service
 
             try
             {
-                // guidApp goes into the query beside user_token without encoding, so it must already
-                // be URL-safe.
+                // guidApp goes into the query beside user_token; GetAsync URL-encodes both.
                 return await _apiClient.GetAsync<ApiResponseDto<ApplicationDetailedResponse<string>>>($"{(appEndpoint == null ? appInfo.Endpoint : appEndpoint)}/applicationDetailed", new Dictionary<string, object>
                 {
                     { "guid", guidApp }
