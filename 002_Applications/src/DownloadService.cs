@@ -36,7 +36,8 @@ public class DownloadService
     {
         // A null appEndpoint falls back to _appInfo.Endpoint. The user token travels URL-encoded in
         // the query string.
-        var endpoint = $"{appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}?user_token={Uri.EscapeDataString($"{userToken}")}";
+        var downloadPath = $"{appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}";
+        var endpoint = $"{downloadPath}?user_token={Uri.EscapeDataString($"{userToken}")}";
 
         // Streaming needs the HttpClient of the concrete HttpApiClient. Any other IApiClient
         // throws here, before a request and outside the try, so this error is not wrapped in
@@ -47,7 +48,7 @@ public class DownloadService
 
         // The printed URL leaves out the query string, so the user token is not written to the
         // console.
-        Console.WriteLine(httpClient.BaseAddress + $"{appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}");
+        Console.WriteLine(httpClient.BaseAddress + downloadPath);
 
 
         try
@@ -102,7 +103,7 @@ public class DownloadService
             // Cancellation and HTTP status errors land here too, so callers see them as
             // ApiException with the original as inner exception. Like the printed URL, the
             // message leaves out the query string with the user token.
-            throw new ApiException($"Download failed: {appEndpoint ?? _appInfo.Endpoint}/download/{application.Guid}", ex);
+            throw new ApiException($"Download failed: {downloadPath}", ex);
         }
     }
 }
