@@ -29,7 +29,7 @@ namespace KeyLink.Client.Ipc
         public KeyLinkIpcConnection(string pipeName = null, int connectionTimeout = 5000) // default timeout in milliseconds for connecting to the host pipe
         {
             if (connectionTimeout <= 0) throw new ArgumentOutOfRangeException(nameof(connectionTimeout));
-            _pipeName = string.IsNullOrWhiteSpace(pipeName) ? "KeyLink.Host" : pipeName;
+            _pipeName = string.IsNullOrWhiteSpace(pipeName) ? KeyLinkPipeDefaults.PipeName : pipeName;
             _connectionTimeout = connectionTimeout;
         }
         public async Task ConnectAsync(string applicationId, CancellationToken cancellationToken)
@@ -76,7 +76,7 @@ namespace KeyLink.Client.Ipc
                 var request = new KeyLinkIpcRequest
                 {
                     RequestId = Guid.NewGuid().ToString("N"),
-                    Command = "connect",
+                    Command = KeyLinkIpcCommands.Connect,
                     ApplicationId = applicationId,
                 };
                 // The handshake reads and writes directly, before the read loop exists. It is
@@ -116,7 +116,7 @@ namespace KeyLink.Client.Ipc
             if (!_pendingRequests.TryAdd(request.RequestId, completion)) throw new InvalidOperationException("A request with the same ID is already pending.");
             try
             {
-                var message = new KeyLinkIpcMessage { MessageType = "request", Request = request };
+                var message = new KeyLinkIpcMessage { MessageType = KeyLinkIpcMessageTypes.Request, Request = request };
                 // The lock keeps frames from concurrent callers from interleaving on the pipe.
                 await _writeLock.WaitAsync(cancellationToken).ConfigureAwait(false);
                 try { await KeyLinkIpcMessageCodec.WriteMessageAsync(_pipe, message, cancellationToken).ConfigureAwait(false); }
@@ -176,8 +176,8 @@ namespace KeyLink.Client.Ipc
         private void ProcessIncomingMessage(KeyLinkIpcMessage message)
         {
             if (message == null) return;
-            if (string.Equals(message.MessageType, "response", StringComparison.Ordinal)) ProcessResponse(message.Response);
-            else if (string.Equals(message.MessageType, "event", StringComparison.Ordinal)) ProcessEvent(message.Event);
+            if (string.Equals(message.MessageType, KeyLinkIpcMessageTypes.Response, StringComparison.Ordinal)) ProcessResponse(message.Response);
+            else if (string.Equals(message.MessageType, KeyLinkIpcMessageTypes.Event, StringComparison.Ordinal)) ProcessEvent(message.Event);
             else ReportError(new System.IO.InvalidDataException("Host sent an unsupported IPC message type: " + message.MessageType));
         }
         private void ProcessResponse(KeyLinkIpcResponse response)
