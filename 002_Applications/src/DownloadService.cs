@@ -78,12 +78,12 @@ public class DownloadService
                     var elapsed = stopwatch.Elapsed;
                     // Average speed since the start, not per chunk: 10 MB after 4 s gives 2.5
                     // MB/s.
-                    double? speed = elapsed.TotalSeconds > 0 ? totalRead / elapsed.TotalSeconds : (double?)null;
-                    double? percent = totalBytes.HasValue ? (totalRead / (double)totalBytes.Value) * 100 : (double?)null;
+                    double? speed = elapsed.TotalSeconds > 0 ? totalRead / elapsed.TotalSeconds : null;
+                    double? percent = totalBytes.HasValue ? (totalRead / (double)totalBytes.Value) * 100 : null;
                     // Example: 100 MB total, 40 MB read at 2.5 MB/s gives 24 s left.
                     TimeSpan? remaining = (speed.HasValue && totalBytes.HasValue)
                         ? TimeSpan.FromSeconds((totalBytes.Value - totalRead) / speed.Value)
-                        : (TimeSpan?)null;
+                        : null;
 
                     // Handlers run inline between reads, so a slow handler slows the download.
                     DownloadProgressChanged?.Invoke(

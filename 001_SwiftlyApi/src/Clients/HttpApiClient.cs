@@ -147,9 +147,7 @@ namespace SwiftlyApi.Clients
                 responseContent = await response.Content.ReadAsStringAsync();
                  
 
-                var r1 = JsonConvert.DeserializeObject<T>(responseContent, _jsonSettings);
-
-                return r1;
+                return JsonConvert.DeserializeObject<T>(responseContent, _jsonSettings);
 
             }
             catch (Exception ex)

@@ -16,9 +16,7 @@ public static class CurrencyHelper
         if (currencyCode == ECurrency.RUB)
         {
             // "F2" uses the current culture's decimal separator.
-            var value = price.ToString("F2") + " ₽";
-            
-            return value;
+            return price.ToString("F2") + " ₽";
         }
         else
         {

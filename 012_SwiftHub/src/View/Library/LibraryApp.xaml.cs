@@ -1,7 +1,6 @@
 using SwiftHub.AppDefault;
 using SwiftHub.Commands.Application;
 using SwiftHub.ViewModel.Pages.Library;
-using Swiftly.Api.Contracts.Applications.Models.ApplicationDetails;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -24,7 +23,7 @@ namespace SwiftHub.View.Library
                 // dispatcher thread.
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    if (e.Guid == ((ApplicationResponse<string>)AppItem.AppItem).Guid)
+                    if (e.Guid == AppItem.AppItem.Guid)
                     {
                         this.AppItem.IsInstalled = true;
                     }

@@ -54,7 +54,7 @@ public class MenuNavViewModel: BaseViewModel
     public void UpdateSelectedItem()
     {
         // Items is null during the constructor's collection initializer.
-        if (Items == null || Items == null)
+        if (Items == null)
             return;
         
         foreach (var item in Items)

@@ -30,9 +30,8 @@ namespace SwiftHub.View.Main.Pages
         {
             InitializeComponent();
 
-            KeyLinkManagerClient client = new KeyLinkManagerClient();
             // Each SettingsControl builds its own client and view model.
-            _viewModel = new SettingsViewModel(client);
+            _viewModel = new SettingsViewModel(new KeyLinkManagerClient());
             DataContext = _viewModel;
         }
 

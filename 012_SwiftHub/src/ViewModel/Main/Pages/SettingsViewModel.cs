@@ -537,8 +537,8 @@ public sealed class HotkeyBindingViewModel : INotifyPropertyChanged
         if ((gesture.Modifiers & HotkeyModifiers.Windows) != 0)
             parts.Add("Win");
 
-        var key = System.Windows.Input.KeyInterop.KeyFromVirtualKey((int)gesture.VirtualKeyCode);
-        var keyName = key == System.Windows.Input.Key.None
+        var key = KeyInterop.KeyFromVirtualKey(gesture.VirtualKeyCode);
+        var keyName = key == Key.None
             ? "Неизвестная клавиша"
             : key.ToString();
 
