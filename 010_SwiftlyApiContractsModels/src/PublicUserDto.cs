@@ -29,13 +29,13 @@ namespace Swiftly.Api.Contracts.Models
         /// <summary>
         /// Avatar path.
         /// </summary>
-        private string avarar = "";
+        private string avatar = "";
         [JsonProperty("avatar_path")]
         public string Avatar
         {
             get
             {
-                return avarar;
+                return avatar;
             }
             set
             {
@@ -45,19 +45,19 @@ namespace Swiftly.Api.Contracts.Models
                     // value back through this setter never adds the prefix twice.
                     if (value.Contains("https://avatars.example/api/koe"))
                     {
-                        avarar = value;
+                        avatar = value;
                     }
                     else
                     {
                         // A relative path like "a.png" becomes the base address plus "/a.png"; an
                         // empty path gives the base and slash alone.
-                        avarar = "https://avatars.example/api/koe/" + value;
+                        avatar = "https://avatars.example/api/koe/" + value;
                     }
                 }
                 else
                 {
                     // Null stays null; an avatar never set reads as "".
-                    avarar = null;
+                    avatar = null;
                 }
 
             }

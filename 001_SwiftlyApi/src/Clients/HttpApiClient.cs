@@ -87,9 +87,9 @@ namespace SwiftlyApi.Clients
 
                 // Builds the query from each pair's ToString(), URL-encoded, e.g. page=2 with the
                 // token gives "items?page=2&user_token=<token>".
-                var s = string.Join("&", parameters.Select(p => $"{Uri.EscapeDataString(p.Key)}={Uri.EscapeDataString($"{p.Value}")}").ToArray());
+                var query = string.Join("&", parameters.Select(p => $"{Uri.EscapeDataString(p.Key)}={Uri.EscapeDataString($"{p.Value}")}").ToArray());
                
-                var u = endpoint+"?"+ s;
+                var url = endpoint+"?"+ query;
 
                 // Only the parameter names are printed, so the user token stays out of the console.
                 Console.WriteLine("get url: "+endpoint+"?"+string.Join("&", parameters.Keys));
@@ -100,7 +100,7 @@ namespace SwiftlyApi.Clients
                 Console.WriteLine("auth: "+_httpClient.DefaultRequestHeaders.Authorization?.Scheme);
                 
 
-                var response = await _httpClient.GetAsync(u, cancellationToken);
+                var response = await _httpClient.GetAsync(url, cancellationToken);
                 response.EnsureSuccessStatusCode();
 
 
