@@ -9,11 +9,14 @@ namespace SwiftHub.Utils;
 /// </summary>
 public static class ApplicationUtils
 {
+    public static string GetApplicationPath(ApplicationDetailedResponse<string> app)
+    {
+        return Path.Combine(AppDefault.AppDefault.AppPathInstall, app.Name.Replace(" ", ""));
+    }
+
     public static bool IsInstalledApplication(ApplicationDetailedResponse<string> app)
     {
-        var installPathFolder = AppDefault.AppDefault.AppPathInstall;
-        
-        var pathApp = Path.Combine(installPathFolder, app.Name.Replace(" ", ""));
+        var pathApp = GetApplicationPath(app);
         
         if (Directory.Exists(pathApp))
             return true;
@@ -23,8 +26,7 @@ public static class ApplicationUtils
     
     public static bool IsNewerVersionAvailable(ApplicationDetailedResponse<string> app)
     {
-        var installPathFolder = AppDefault.AppDefault.AppPathInstall;
-        var pathApp = Path.Combine(installPathFolder, app.Name.Replace(" ", ""));
+        var pathApp = GetApplicationPath(app);
 
         if (Directory.Exists(pathApp))
         {

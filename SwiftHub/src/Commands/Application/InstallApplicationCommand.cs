@@ -34,7 +34,7 @@ public class InstallApplicationCommand : BaseCommand
         try
         {
             await AppDefault.AppDefault.DownloadService.DownloadFileWithProgressAsync(null, application, AppDefault.AppDefault.ApiClient.GetUserToken(), zipPath);
-            ZipUtils.ExtractZip(zipPath, Path.Combine(AppDefault.AppDefault.AppPathInstall, application.Name.Replace(" ", "")));
+            ZipUtils.ExtractZip(zipPath, ApplicationUtils.GetApplicationPath(application));
         }
         finally
         {

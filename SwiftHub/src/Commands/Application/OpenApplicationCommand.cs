@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using SwiftHub.Commands.Base;
 using SwiftHub.Enums;
 using SwiftHub.Models;
+using SwiftHub.Utils;
 using SwiftHub.ViewModel.Pages.Library;
 using SwiftProsessHelper.Validator;
 
@@ -39,7 +40,7 @@ public class OpenApplicationCommand : BaseCommand
     public async Task<string> OpenAsync(LibraryAppViewModel app)
     {
         var application = app.AppItem;
-        var folder = Path.Combine(AppDefault.AppDefault.AppPathInstall, application.Name.Replace(" ", ""));
+        var folder = ApplicationUtils.GetApplicationPath(application);
         var exe = Directory.GetFiles(folder, "*.exe").FirstOrDefault()
             ?? throw new FileNotFoundException("Исполняемый файл приложения не найден", folder);
 
